@@ -7,7 +7,9 @@ using KNmRstemBD.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono's WCF sends a thrown FaultException as an internal error unless exception details are
+    // included; with them, the client gets the fault's own message.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class Servidor : IAppServerWcf
     {
         private String usuario;
