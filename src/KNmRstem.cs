@@ -462,8 +462,7 @@ namespace KNmRstemBD
             try
             {
                 object[] arPrograma = (object[])pDataIN;
-                int valor = com.GenerarRMT(arPrograma);
-                return valor;
+                return com.GenerarRMT(arPrograma);
             }
             catch (System.ServiceModel.FaultException objError)
             {
@@ -563,8 +562,7 @@ namespace KNmRstemBD
             g_valueB = valueB;
             // The contract requires a session, so each new channel starts a fresh server session.
             // That is why every reconnect must be followed by ProgramLogin.
-            KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcf> tmp = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcf>(valueA, valueB);
-            this.com = tmp.Channel;
+            this.com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
