@@ -165,10 +165,9 @@ namespace KNmRstemBD
             // outside the try.
             if (!(Data is System.DBNull))
             {
-                object[] params1;
-                params1 = (object[])Data;
+                object[] parametros = (object[])Data;
                 try
-                { return com.AS_DataRequest(ProviderName, params1); }
+                { return com.AS_DataRequest(ProviderName, parametros); }
                 catch (System.ServiceModel.FaultException objError)
                 {
                     throw new System.Runtime.InteropServices.COMException(objError.Message);
@@ -176,7 +175,7 @@ namespace KNmRstemBD
                 catch (System.ServiceModel.CommunicationException objError)
                 {
                     this.InicializaServer();
-                    return com.AS_DataRequest(ProviderName, params1);
+                    return com.AS_DataRequest(ProviderName, parametros);
                 }
                 catch (System.TimeoutException objError)
                 {
@@ -191,11 +190,10 @@ namespace KNmRstemBD
             }
             else
             {
-                object[] params1;
-                params1 = new object[1];
-                params1[0] = "";
+                object[] parametros = new object[1];
+                parametros[0] = "";
                 try
-                { return com.AS_DataRequest(ProviderName, params1); }
+                { return com.AS_DataRequest(ProviderName, parametros); }
                 catch (System.ServiceModel.FaultException objError)
                 {
                     throw new System.Runtime.InteropServices.COMException(objError.Message);
@@ -203,7 +201,7 @@ namespace KNmRstemBD
                 catch (System.ServiceModel.CommunicationException objError)
                 {
                     this.InicializaServer();
-                    return com.AS_DataRequest(ProviderName, params1);
+                    return com.AS_DataRequest(ProviderName, parametros);
                 }
                 catch (System.TimeoutException objError)
                 {
