@@ -459,8 +459,8 @@ namespace KNmRstemBD
         {
             try
             {
-                object[] arPrograma = (object[])pDataIN;
-                return com.GenerarRMT(arPrograma);
+                object[] arreglo = (object[])pDataIN;
+                return com.GenerarRMT(arreglo);
             }
             catch (System.ServiceModel.FaultException objError)
             {
@@ -484,8 +484,8 @@ namespace KNmRstemBD
         {
             try
             {
-                object[] arPrograma = (object[])pDataIN;
-                com.AsignaEmpresa(arPrograma);
+                object[] arreglo = (object[])pDataIN;
+                com.AsignaEmpresa(arreglo);
             }
             catch (System.ServiceModel.FaultException objError)
             {
@@ -510,9 +510,9 @@ namespace KNmRstemBD
         {
             try
             {
-                object[] arPrograma = (object[])pDataIN;
+                object[] arreglo = (object[])pDataIN;
                 object[] arOut;
-                int valor = com.EjecutarSQL(arPrograma, out arOut, out pStError);
+                int valor = com.EjecutarSQL(arreglo, out arOut, out pStError);
                 pDataOUT = arOut;
                 return valor;
             }
@@ -526,18 +526,18 @@ namespace KNmRstemBD
                 // errors. A statement that had already run before the failure will be executed a
                 // second time.
                 this.InicializaServer();
-                object[] arPrograma = (object[])pDataIN;
+                object[] arreglo = (object[])pDataIN;
                 object[] arOut;
-                int valor = com.EjecutarSQL(arPrograma, out arOut, out pStError);
+                int valor = com.EjecutarSQL(arreglo, out arOut, out pStError);
                 pDataOUT = arOut;
                 return valor;
             }
             catch (System.TimeoutException objError)
             {
                 this.InicializaServer();
-                object[] arPrograma = (object[])pDataIN;
+                object[] arreglo = (object[])pDataIN;
                 object[] arOut;
-                int valor = com.EjecutarSQL(arPrograma, out arOut, out pStError);
+                int valor = com.EjecutarSQL(arreglo, out arOut, out pStError);
                 pDataOUT = arOut;
                 return valor;
             }
