@@ -44,8 +44,8 @@ namespace KNmRstemBD
         private Object g_data_in;
         private Object g_data_out;
         private String g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_servidor;
+        private String g_servicio;
 
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver arguments and logs in again with the
@@ -55,7 +55,7 @@ namespace KNmRstemBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(this.g_valueA, this.g_valueB);
+            Set_Appserver(this.g_servidor, this.g_servicio);
             // ProgramLogin swallows communication and timeout errors and returns 0, so when the
             // server is still unreachable this check passes and the retry in the caller is what
             // fails.
@@ -556,8 +556,8 @@ namespace KNmRstemBD
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = valueA;
+            g_servicio = valueB;
             // The contract requires a session, so each new channel starts a fresh server session.
             // That is why every reconnect must be followed by ProgramLogin.
             this.com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
